@@ -1,0 +1,8 @@
+namespace MDFeLib.Util
+{
+    class CNPJCertificado
+    {
+        public string cnpj;
+        public string certificado;
+    }
+}
