@@ -142,8 +142,9 @@ namespace SefazStub
                         string chave = Texto(raiz, "chMDFe");
                         if (!_autorizados.ContainsKey(chave))
                             return Ret("retConsSitMDFe", comum + Status("217", "Rejeicao: MDF-e nao consta na base de dados da SEFAZ") + "<cUF>" + cUF + "</cUF>");
-                        string status = _cancelados.Contains(chave) ? Status("101", "Cancelamento de MDF-e homologado") : Status("100", "Autorizado o uso do MDF-e");
-                        return Ret("retConsSitMDFe", comum + status + "<cUF>" + cUF + "</cUF>" + Prot(tpAmb, chave, agora, _autorizados[chave], "", status));
+                        string autorizado = Status("100", "Autorizado o uso do MDF-e");
+                        string status = _cancelados.Contains(chave) ? Status("101", "Cancelamento de MDF-e homologado") : autorizado;
+                        return Ret("retConsSitMDFe", comum + status + "<cUF>" + cUF + "</cUF>" + Prot(tpAmb, chave, agora, _autorizados[chave], "", autorizado));
 
                     case "eventoMDFe":
                         XmlElement infEvento = (XmlElement)raiz.GetElementsByTagName("infEvento", NS)[0];
