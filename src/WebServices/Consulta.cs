@@ -64,10 +64,10 @@ namespace MDFeLib.WebServices
 
         string chNFe = node.FirstChild.Value;
         CertificadoDoCNPJ(chNFe.Substring(6, 14));
-        // A second lookup uses only the first 11 characters of the same 14-character field.
+        // A second lookup takes the CPF, the last 11 characters of the same 14-character field.
         if (_certificado == null)
         {
-            CertificadoDoCNPJ(chNFe.Substring(6, 11));
+            CertificadoDoCNPJ(chNFe.Substring(9, 11));
         }
       // pega o primeiro da lista
       if (_certificado == null)

@@ -166,7 +166,7 @@ namespace MDFeLib.WebServices
             if ( String.IsNullOrEmpty(versao) )
             {
               XmlNode node = _docEnvio.DocumentElement.SelectSingleNode("ns:infMDFe", manager);
-              versao = node.Attributes.GetNamedItem("versao").Value;
+              versao = node?.Attributes.GetNamedItem("versao")?.Value;
             }
             
             if ( String.IsNullOrEmpty(versao) )
