@@ -318,19 +318,19 @@ namespace MDFeLib.Util
 
         private XmlElement CriaXmlEnderecos()
         {
-            XmlElement seq = _docXML.CreateElement("enderecos", C_Namespace);
+            XmlElement elemEnderecos = _docXML.CreateElement("enderecos", C_Namespace);
 
             //Atributo com data da última atualização dos endereços dos serviços
             XmlAttribute attribute = _docXML.CreateAttribute("dtAtualizacao");
             attribute.Value = DateTime.Now.ToString("dd/MM/yyyy");
-            seq.Attributes.Append(attribute);
+            elemEnderecos.Attributes.Append(attribute);
 
             //Grupo de endereços em Homologação
-            seq.AppendChild(CriaGrupoEnderecos(_endHomologacao, "homologacao"));
+            elemEnderecos.AppendChild(CriaGrupoEnderecos(_endHomologacao, "homologacao"));
             //Grupo de endereços em Produção
-            seq.AppendChild(CriaGrupoEnderecos(_endProducao, "producao"));
+            elemEnderecos.AppendChild(CriaGrupoEnderecos(_endProducao, "producao"));
 
-            return seq;
+            return elemEnderecos;
         }
 
         private void CarregaEnderecosGrupo(XmlNode elemEnd, EnderecosServicos enderecos, string nomeGrupo)
@@ -338,20 +338,20 @@ namespace MDFeLib.Util
             XmlNode nodeSef;
             XmlNamespaceManager nsmgr = new XmlNamespaceManager(_docXML.NameTable);
             nsmgr.AddNamespace("ns", _docXML.DocumentElement.NamespaceURI);
-            XmlNode node1 = elemEnd.SelectSingleNode(string.Format("ns:{0}", nomeGrupo), nsmgr);
-            if (node1 != null)
+            XmlNode nodeGrupo = elemEnd.SelectSingleNode(string.Format("ns:{0}", nomeGrupo), nsmgr);
+            if (nodeGrupo != null)
             {
-                nodeSef = node1.SelectSingleNode(string.Format("ns:recepcao"), nsmgr);
+                nodeSef = nodeGrupo.SelectSingleNode("ns:recepcao", nsmgr);
                 if (nodeSef != null) enderecos.recepcao = nodeSef.FirstChild.Value;
-                nodeSef = node1.SelectSingleNode(string.Format("ns:retRecepcao"), nsmgr);
+                nodeSef = nodeGrupo.SelectSingleNode("ns:retRecepcao", nsmgr);
                 if (nodeSef != null) enderecos.retRecepcao = nodeSef.FirstChild.Value;
-                nodeSef = node1.SelectSingleNode(string.Format("ns:recepcaoEvento"), nsmgr);
+                nodeSef = nodeGrupo.SelectSingleNode("ns:recepcaoEvento", nsmgr);
                 if (nodeSef != null) enderecos.recepcaoEvento = nodeSef.FirstChild.Value;
-                nodeSef = node1.SelectSingleNode(string.Format("ns:consulta"), nsmgr);
+                nodeSef = nodeGrupo.SelectSingleNode("ns:consulta", nsmgr);
                 if (nodeSef != null) enderecos.consulta = nodeSef.FirstChild.Value;
-                nodeSef = node1.SelectSingleNode(string.Format("ns:statusServico"), nsmgr);
+                nodeSef = nodeGrupo.SelectSingleNode("ns:statusServico", nsmgr);
                 if (nodeSef != null) enderecos.statusServico = nodeSef.FirstChild.Value;
-                nodeSef = node1.SelectSingleNode(string.Format("ns:recepcaoSinc"), nsmgr);
+                nodeSef = nodeGrupo.SelectSingleNode("ns:recepcaoSinc", nsmgr);
                 if (nodeSef != null) enderecos.recepcaoSinc = nodeSef.FirstChild.Value;
             }
         }
