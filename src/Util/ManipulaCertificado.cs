@@ -47,19 +47,19 @@ namespace MDFeLib.Util
 
         public static X509Certificate2 SelecionaCertificado()
         {
-            X509Certificate2Collection ljs = CertificadosValidos();
-            ljs = X509Certificate2UI.SelectFromCollection(ljs, "Certificados", "Por favor, selecione o certificado para assinatura da Nota Fiscal Eletrônica.", X509SelectionFlag.SingleSelection);
-            if (ljs.Count == 1)
-                return (X509Certificate2)ljs[0];
+            X509Certificate2Collection certificados = CertificadosValidos();
+            certificados = X509Certificate2UI.SelectFromCollection(certificados, "Certificados", "Por favor, selecione o certificado para assinatura da Nota Fiscal Eletrônica.", X509SelectionFlag.SingleSelection);
+            if (certificados.Count == 1)
+                return certificados[0];
             else
                 return null;
         }
 
         public static X509Certificate2 PrimeiroCertificadoValido()
         {
-            X509Certificate2Collection ljs = CertificadosValidos();
-            if (ljs.Count > 0)
-                return (X509Certificate2)ljs[0];
+            X509Certificate2Collection certificados = CertificadosValidos();
+            if (certificados.Count > 0)
+                return certificados[0];
             else
                 return null;
         }
@@ -68,8 +68,8 @@ namespace MDFeLib.Util
         {
             if (string.IsNullOrEmpty(serie))
                 throw new ArgumentNullException(string.Format("Série do Certificado inválida: {0}", serie));
-            X509Certificate2Collection ljs = CertificadosValidos();
-            X509Certificate2Enumerator e = ljs.GetEnumerator();
+            X509Certificate2Collection certificados = CertificadosValidos();
+            X509Certificate2Enumerator e = certificados.GetEnumerator();
             while (e.MoveNext())
             {
                 X509Certificate2 cert = e.Current;
@@ -86,17 +86,17 @@ namespace MDFeLib.Util
             //...2.16.76.1.3.3=030000000000000002{VALOR DO CNPJ(14)}...
 
             string codHex = "";
-            string codHexDireita = "";
+            string codHexRaiz = "";
             foreach (char c in cnpj.ToCharArray())
             {
                 codHex += ((int)c).ToString("x");
-                if (codHexDireita.Length < 16)
-                    codHexDireita += ((int)c).ToString("x");
+                if (codHexRaiz.Length < 16)
+                    codHexRaiz += ((int)c).ToString("x");
             }
             X509Certificate2 certRetorno = null;
 
-            X509Certificate2Collection ljs = CertificadosValidos();
-            X509Certificate2Enumerator e = ljs.GetEnumerator();
+            X509Certificate2Collection certificados = CertificadosValidos();
+            X509Certificate2Enumerator e = certificados.GetEnumerator();
             while (e.MoveNext())
             {
                 X509Certificate2 cert = e.Current;
@@ -115,7 +115,7 @@ namespace MDFeLib.Util
                                 {
                                     return cert;
                                 }
-                                if (linha.Contains(codHexDireita))
+                                if (linha.Contains(codHexRaiz))
                                 {
                                     certRetorno = cert;
                                 }
@@ -129,8 +129,7 @@ namespace MDFeLib.Util
 
         public static X509Certificate2 RetornaPeloNomeFisico(string arquivo, string senha)
         {
-            X509Certificate2 retorno = new X509Certificate2(arquivo, senha);
-            return retorno;
+            return new X509Certificate2(arquivo, senha);
         }
 
     }
