@@ -62,12 +62,12 @@ namespace MDFeLib.WebServices
         if (node == null)
             throw new Exception("Chave do MDF-e não encontrado");
 
-        string chNFe = node.FirstChild.Value;
-        CertificadoDoCNPJ(chNFe.Substring(6, 14));
+        string chMDFe = node.FirstChild.Value;
+        CertificadoDoCNPJ(chMDFe.Substring(6, 14));
         // A second lookup takes the CPF, the last 11 characters of the same 14-character field.
         if (_certificado == null)
         {
-            CertificadoDoCNPJ(chNFe.Substring(9, 11));
+            CertificadoDoCNPJ(chMDFe.Substring(9, 11));
         }
       // pega o primeiro da lista
       if (_certificado == null)

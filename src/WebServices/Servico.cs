@@ -110,17 +110,17 @@ namespace MDFeLib.WebServices
         /// </summary>
         protected void CertificadoDoCNPJ(string cnpj)
         {
-          string ns = Configuracao.Instance.SerieCertificadoDoCNPJ(cnpj);
-          if ( !string.IsNullOrEmpty(ns) )
-            _certificado = ManipulaCertificado.RetornaPelaSerie(ns);
+          string serie = Configuracao.Instance.SerieCertificadoDoCNPJ(cnpj);
+          if ( !string.IsNullOrEmpty(serie) )
+            _certificado = ManipulaCertificado.RetornaPelaSerie(serie);
 
           if (_certificado == null && !string.IsNullOrEmpty(cnpj))
           {
               _certificado = ManipulaCertificado.RetornaPeloCNPJ(cnpj);
               if (_certificado != null)
               {
-                ns = _certificado.SerialNumber;
-                Configuracao.Instance.AdicionaCertificadoDoCNPJ(cnpj, ns);
+                serie = _certificado.SerialNumber;
+                Configuracao.Instance.AdicionaCertificadoDoCNPJ(cnpj, serie);
               }
           }
         }
